@@ -44,8 +44,10 @@ namespace Example
             foreach (ViewItem item in items)
                 Console.WriteLine(item.ImageKey + "\t" + item.Text + "\t" + item.Path);
 
+            if (save == null)
+                return;
             Stream list = new ListConfig(items.Select(i => i.Path).ToList()).UnParse();
-            if (save != null && list != null)
+            if (list != null)
                 using (Stream f = File.Create(save))
                     list.CopyTo(f);
         }
