@@ -29,8 +29,8 @@ namespace PackageViewer
             try
             {
                 // Opening the package only tests whether the file is readable; any exception marks
-                // the entry as damaged. The opened package is neither kept nor closed here.
-                Package.OpenPackage(0, path);
+                // the entry as damaged. The opened package is closed at once, so the file is not held.
+                Package.ClosePackage(0, Package.OpenPackage(0, path));
                 item.IsCorrupted = false;
                 IsCorupted = false;
             }

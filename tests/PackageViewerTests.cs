@@ -43,6 +43,7 @@ namespace PackageViewer.Tests
             Assert.False(item.IsCorupted);
             Assert.Equal("x", item.Text);
             Assert.Equal(path, item.Path);
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Fact]

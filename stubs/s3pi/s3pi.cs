@@ -1,6 +1,6 @@
 // Stand-in for the s3pi library, which no package registry serves. It holds only the members that
-// this project uses: OpenPackage checks a package file's DBPF header, and the resource classes
-// only hold values.
+// this project uses: OpenPackage checks a package file's DBPF header and keeps the file open until
+// ClosePackage, and the resource classes only hold values.
 using System;
 using System.IO;
 
@@ -17,23 +17,34 @@ namespace s3pi.Package
     {
         const int HeaderSize = 96;
 
-        Package()
+        Stream stream;
+
+        Package(Stream s)
         {
+            stream = s;
         }
 
         /// <summary>
         /// Throws InvalidDataException unless the file holds a 96-byte header that starts with
-        /// "DBPF" and major version 2; a missing file or an empty path throws as File does.
+        /// "DBPF" and major version 2; a missing file or an empty path throws as File does. The
+        /// file stays open, as the library keeps it, until ClosePackage.
         /// </summary>
         public static s3pi.Interfaces.IPackage OpenPackage(int APIversion, string PackagePath)
         {
-            byte[] header;
-            using (BinaryReader r = new BinaryReader(File.OpenRead(PackagePath)))
-                header = r.ReadBytes(HeaderSize);
+            Stream s = File.OpenRead(PackagePath);
+            byte[] header = new BinaryReader(s).ReadBytes(HeaderSize);
 
             if (header.Length < HeaderSize || System.Text.Encoding.ASCII.GetString(header, 0, 4) != "DBPF" || BitConverter.ToInt32(header, 4) != 2)
+            {
+                s.Close();
                 throw new InvalidDataException("Not a DBPF package: " + PackagePath);
-            return new Package();
+            }
+            return new Package(s);
+        }
+
+        public static void ClosePackage(int APIversion, s3pi.Interfaces.IPackage pkg)
+        {
+            ((Package)pkg).stream.Close();
         }
     }
 }
