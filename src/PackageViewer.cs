@@ -94,8 +94,7 @@ namespace PackageViewer
         {
             get
             {
-                FileInfo f = new FileInfo(Path);
-                return f.LastWriteTime;
+                return new FileInfo(Path).LastWriteTime;
             }
         }
 
