@@ -6,7 +6,6 @@ using s3pi.Package;
 using s3pi.WrapperDealer;
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace PackageViewer
@@ -413,8 +412,7 @@ namespace PackageViewer
         {
             BinaryWriter w = new BinaryWriter(s);
             var bytes = System.Text.Encoding.UTF8.GetBytes(item.ToCharArray());
-            int count = bytes.Count();
-            w.Write(count);
+            w.Write(bytes.Length);
             w.Write(bytes);
             // Each writer wraps the same stream and is flushed but never disposed, so the caller's
             // stream stays open.
