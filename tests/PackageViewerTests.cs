@@ -9,7 +9,7 @@ namespace PackageViewer.Tests
 {
     public class PackageViewerTests : IDisposable
     {
-        readonly string folder = Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
         public void Dispose()
         {
@@ -18,7 +18,7 @@ namespace PackageViewer.Tests
 
         string Package(string fileName)
         {
-            string path = System.IO.Path.Combine(folder, fileName);
+            string path = Path.Combine(folder, fileName);
             byte[] header = new byte[96];
             System.Text.Encoding.ASCII.GetBytes("DBPF").CopyTo(header, 0);
             header[4] = 2;
@@ -28,7 +28,7 @@ namespace PackageViewer.Tests
 
         string TextFile(string fileName)
         {
-            string path = System.IO.Path.Combine(folder, fileName);
+            string path = Path.Combine(folder, fileName);
             File.WriteAllText(path, "not a package");
             return path;
         }
@@ -50,7 +50,7 @@ namespace PackageViewer.Tests
         public void EntryShowsDisabledOrBadAsTheFileIs()
         {
             Assert.Equal("Disabled", new ViewItem("x", Package("x.package.disabled")).ImageKey);
-            foreach (string path in new[] { TextFile("bad.package"), System.IO.Path.Combine(folder, "missing.package"), "" })
+            foreach (string path in new[] { TextFile("bad.package"), Path.Combine(folder, "missing.package"), "" })
             {
                 ViewItem bad = new ViewItem("bad", path);
                 Assert.True(bad.IsCorupted);
